@@ -180,8 +180,7 @@ namespace PririRix.JT
         public void BonusFreeze()
         {
             isGameFreeze = true;
-            // Uses a plain Invoke, so it throws if no listener is subscribed, unlike OnBoomActive.
-            OnFreezeActive.Invoke(isGameFreeze);
+            OnFreezeActive?.Invoke(isGameFreeze);
 
             StartCoroutine(BonusFreezeRoutine());
         }
@@ -192,7 +191,7 @@ namespace PririRix.JT
             // can clear the flag early.
             yield return new WaitForSeconds(30f);
             isGameFreeze = false;
-            OnFreezeActive.Invoke(isGameFreeze);
+            OnFreezeActive?.Invoke(isGameFreeze);
         }
 
         public void BulletReturner()
@@ -255,9 +254,9 @@ namespace PririRix.JT
 
         private void TryToPlaceNegativeBonus()
         {
-            // Range(1, 101) gives 1..100 and the test is strict, so a chance of 30 succeeds 29
-            // times in 100, and a chance of 0 or 1 never succeeds.
-            bool isPossible = Random.Range(1, 101) < NegativeBonusChance;
+            // Range(1, 101) gives 1..100, so a chance of 30 succeeds 30 times in 100, a chance of
+            // 0 never and a chance of 100 always.
+            bool isPossible = Random.Range(1, 101) <= NegativeBonusChance;
 
             if (isPossible)
             {
@@ -336,7 +335,7 @@ namespace PririRix.JT
 
         private void TryToPlacePositiveBonus()
         {
-            bool isPossible = Random.Range(1, 101) < PositiveBonusChance;
+            bool isPossible = Random.Range(1, 101) <= PositiveBonusChance;
 
             if (isPossible)
             {

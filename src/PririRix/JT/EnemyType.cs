@@ -1,0 +1,11 @@
+namespace PririRix.JT
+{
+    public enum EnemyType
+    {
+        Enemy1,
+        Enemy2,
+        Enemy3,
+        EnemyLeaping,
+        Hunter
+    }
+}
