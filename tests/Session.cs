@@ -1,0 +1,65 @@
+using System.Linq;
+using PririRix.JT;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine stand-in is static, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Drives the scenes as the start does: a fresh save, "Start" first, and "Game" through the menu.
+/// </summary>
+public abstract class Session {
+
+    protected StartSceneCanvasController menu;
+
+    protected Session() {
+        PlayerPrefs.DeleteAll();
+        MNRateUsPopup.shown = null;
+        Scenes.Register();
+    }
+
+    protected static DataManager dm => DataManager.instance;
+
+    protected static bool Active(string name) => Scenes.Find(name).activeSelf;
+
+    protected static string Sprite(string name) => Scenes.Find(name).GetComponent<Image>().sprite.name;
+
+    protected void Launch() {
+        Host.Launch("Start");
+        Host.Step();
+        menu = Object.FindObjectOfType<StartSceneCanvasController>();
+    }
+
+    /// <summary>Opens the level list through the menu, as a player does.</summary>
+    protected void OpenLevels() {
+        Scenes.Tap(menu.OpenHardness);
+        Host.Run(3);
+        Scenes.Tap(() => menu.SetHardness(0));
+        Host.Run(3);
+    }
+
+    /// <summary>Plays up to the level; the game scene is built and has not run a frame yet.</summary>
+    protected GameBehaviour StartLevel(int level) {
+        Launch();
+        if (level > 0) {
+            string[] levels = dm.allOpenedLevels;
+            levels[level - 1] = "1";
+            dm.allOpenedLevels = levels;
+        }
+        OpenLevels();
+        Scenes.Tap(() => menu.OpenLevelPressed(level));
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<GameBehaviour>() != null, 3));
+        return Object.FindObjectOfType<GameBehaviour>();
+    }
+
+    protected static T Of<T>(string name) => Scenes.Find(name).GetComponent<T>();
+
+    protected static GameObject PlayerBullet() {
+        Host.RunUntil(() => Host.Objects.Any(o => o.activeSelf && o.tag == "PlayerBullet"), 2);
+        return Host.Objects.First(o => o.activeSelf && o.tag == "PlayerBullet");
+    }
+
+    protected static void Contact(string name, GameObject other) => Scenes.Find(name).SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
+}
