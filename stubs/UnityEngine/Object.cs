@@ -12,7 +12,7 @@ namespace UnityEngine {
         public string name { get; set; }
 
         public static T FindObjectOfType<T>() where T : Object {
-            return Host.objects.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<T>().FirstOrDefault();
+            return Host.Live<T>().FirstOrDefault();
         }
 
         public static GameObject Instantiate(GameObject original) {
