@@ -4,16 +4,11 @@ using System;
 using System.Linq;
 using PririRix.JT;
 using UnityEngine;
-using UnityEngine.UI;
 using static Scenes;
 
 static class Program {
 
     static void Say(string line) => Console.WriteLine("> " + line);
-
-    static bool Active(string name) => Find(name).activeSelf;
-
-    static string Sprite(string name) => Find(name).GetComponent<Image>().sprite?.name;
 
     static void Main() {
         PlayerPrefs.DeleteAll();
@@ -88,7 +83,7 @@ static class Program {
         Say($"Enemy1 at a ledge turns: velocity {enemies[0].GetComponent<Rigidbody2D>().velocity}");
 
         Say("7. A player bullet hits Enemy1, then BonusFreeze");
-        GameObject bullet = Host.Objects.First(o => o.activeSelf && o.tag == "PlayerBullet");
+        GameObject bullet = PlayerBullet();
         enemies[0].gameObject.SendMessage("OnTriggerEnter2D", bullet.GetComponent<Collider2D>());
         Say($"Enemy1 health {Get(enemies[0], "health")}, IsDestroy {enemies[0].GetComponent<Animator>().GetBool("IsDestroy")}, bullet active {bullet.activeSelf}");
         game.BonusFreeze();
@@ -100,8 +95,7 @@ static class Program {
         Say("8. A player bullet meets the finish station");
         GameObject station = Find("FinishStation");
         station.transform.position = game.Player.transform.position;
-        Host.RunUntil(() => Host.Objects.Any(o => o.activeSelf && o.tag == "PlayerBullet"), 2);
-        bullet = Host.Objects.First(o => o.activeSelf && o.tag == "PlayerBullet");
+        bullet = PlayerBullet();
         Say($"station on camera: {game.Player.InCamera(station.transform.position)}");
         bullet.SendMessage("OnTriggerEnter2D", station.GetComponent<Collider2D>());
         Say($"station Fire {station.GetComponent<Animator>().GetBool("Fire")}, intro playing {Find("Zastavka").GetComponent<UnityEngine.Video.VideoPlayer>().isPlaying}, canvas shown {Active("GameCanvas")}, enemies destroyed {enemies.Count(e => e.GetComponent<Animator>().GetBool("IsDestroy"))}");

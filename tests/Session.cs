@@ -1,7 +1,5 @@
-using System.Linq;
 using PririRix.JT;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in is static, so the tests run one at a time.
@@ -21,10 +19,6 @@ public abstract class Session {
     }
 
     protected static DataManager dm => DataManager.instance;
-
-    protected static bool Active(string name) => Scenes.Find(name).activeSelf;
-
-    protected static string Sprite(string name) => Scenes.Find(name).GetComponent<Image>().sprite.name;
 
     protected void Launch() {
         Host.Launch("Start");
@@ -55,11 +49,6 @@ public abstract class Session {
     }
 
     protected static T Of<T>(string name) => Scenes.Find(name).GetComponent<T>();
-
-    protected static GameObject PlayerBullet() {
-        Host.RunUntil(() => Host.Objects.Any(o => o.activeSelf && o.tag == "PlayerBullet"), 2);
-        return Host.Objects.First(o => o.activeSelf && o.tag == "PlayerBullet");
-    }
 
     protected static void Contact(string name, GameObject other) => Scenes.Find(name).SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
 }
