@@ -319,12 +319,12 @@ public class StartSceneCanvasController : MonoBehaviour {
     void UpdateLevels() {
         for (int i = 0; i < dm.allOpenedLevels.Length; i++) {
             // Level 0 is always open. Any other level opens if its own entry is not "0", or if the
-            // level before it is exactly "1".
+            // level before it is above 0, as OpenLevelPressed accepts it.
             if (i == 0) {
                 levels[i].OpenLevel(levelsSprites, int.Parse(dm.allOpenedLevels[i]), dm.allCupsLevels[i]);
             } else if (dm.allOpenedLevels[i] != "0") {
                 levels[i].OpenLevel(levelsSprites, int.Parse(dm.allOpenedLevels[i]), dm.allCupsLevels[i]);
-            } else if (dm.allOpenedLevels[i - 1] == "1") {
+            } else if (int.Parse(dm.allOpenedLevels[i - 1]) > 0) {
                 levels[i].OpenLevel(levelsSprites, int.Parse(dm.allOpenedLevels[i]), dm.allCupsLevels[i]);
             } else {
                 levels[i].CloseLevel(levelsSprites[0]);

@@ -61,6 +61,7 @@ namespace PririRix.JT
         private float PositiveBonusWaitTime = 5f;
 
         public bool isGameFreeze;
+        private int freezeCount;
         public bool isBulletReturner;
         public bool isFrogTank;
         public bool isShootStopper;
@@ -180,6 +181,7 @@ namespace PririRix.JT
         public void BonusFreeze()
         {
             isGameFreeze = true;
+            freezeCount++;
             OnFreezeActive?.Invoke(isGameFreeze);
 
             StartCoroutine(BonusFreezeRoutine());
@@ -187,9 +189,13 @@ namespace PririRix.JT
 
         private IEnumerator BonusFreezeRoutine()
         {
-            // A second freeze started during a first one runs its own timer, so the first timer
-            // can clear the flag early.
+            // A second freeze started during a first one runs its own timer. Only the last timer
+            // to end clears the flag.
             yield return new WaitForSeconds(30f);
+            if (--freezeCount > 0)
+            {
+                yield break;
+            }
             isGameFreeze = false;
             OnFreezeActive?.Invoke(isGameFreeze);
         }
