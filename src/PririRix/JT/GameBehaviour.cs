@@ -266,11 +266,10 @@ namespace PririRix.JT
 
             if (isPossible)
             {
-                // Despite the names, xPos is the world Y of the ground level: level n sits at
-                // (n-1)*4+1, so level 3 gives 9.
-                float xPos = (player.groundLevel - 1) * 4f + 1f;
+                // The world Y of the ground level: level n sits at (n-1)*4+1, so level 3 gives 9.
+                float yPos = (player.groundLevel - 1) * 4f + 1f;
                 // Places the pickup 3 units on the side of centre opposite to the player.
-                float yPos = 3 * (player.transform.position.x > 0 ? -1 : 1);
+                float xPos = 3 * (player.transform.position.x > 0 ? -1 : 1);
 
                 int index = Random.Range(0, 4);
 
@@ -300,22 +299,22 @@ namespace PririRix.JT
                 if (index == 0)
                 {
                     BulletReturnerBonus.SetActive(true);
-                    BulletReturnerBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    BulletReturnerBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
                 else if (index == 1)
                 {
                     FrogTankBonus.SetActive(true);
-                    FrogTankBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    FrogTankBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
                 else if (index == 2)
                 {
                     ShootStopperBonus.SetActive(true);
-                    ShootStopperBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    ShootStopperBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
                 else if (index == 3)
                 {
                     FuelMinusBonus.SetActive(true);
-                    FuelMinusBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    FuelMinusBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
 
                 // On success the pickup shows for 20 seconds and the next try comes in 25. On
@@ -347,9 +346,9 @@ namespace PririRix.JT
             {
                 // Picks the level just above or below the player's, or always the one above on
                 // level 1, clamped to world Y 1..60. From level 5 that gives 13 or 21.
-                float xPos = Mathf.Clamp((player.groundLevel - 1 + (player.groundLevel > 1 ? Random.Range(0, 2) * 2 - 1 : 1)) * 4f + 1f, 1f, 60f);
+                float yPos = Mathf.Clamp((player.groundLevel - 1 + (player.groundLevel > 1 ? Random.Range(0, 2) * 2 - 1 : 1)) * 4f + 1f, 1f, 60f);
                 // Horizontal offset of 3..15 units on a random side.
-                float yPos = Random.Range(3, 16) * (Random.Range(0, 2) * 2 - 1);
+                float xPos = Random.Range(3, 16) * (Random.Range(0, 2) * 2 - 1);
 
                 int index = Random.Range(0, 4);
 
@@ -417,22 +416,22 @@ namespace PririRix.JT
                 if (index == 0)
                 {
                     PlayerBladeBonus.SetActive(true);
-                    PlayerBladeBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    PlayerBladeBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
                 else if (index == 1)
                 {
                     GameFreezeBonus.SetActive(true);
-                    GameFreezeBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    GameFreezeBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
                 else if (index == 2)
                 {
                     BonusUpBonus.SetActive(true);
-                    BonusUpBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    BonusUpBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
                 else if (index == 3)
                 {
                     BoomBonus.SetActive(true);
-                    BoomBonus.transform.position = new Vector3(yPos, xPos, 0);
+                    BoomBonus.transform.position = new Vector3(xPos, yPos, 0);
                 }
 
                 PositiveBonusTime = 20;
