@@ -138,10 +138,8 @@ namespace PririRix.JT
 
         protected void RandomExplosion()
         {
-            int randomCountExplosion = 0;
-
             // The upper bound is exclusive, so this gives 0 or 1 with equal chance.
-            randomCountExplosion = Random.Range(0, 2);
+            int randomCountExplosion = Random.Range(0, 2);
             if (randomCountExplosion == 0)
             {
                 GameObject explosion = TrashMan.spawn("MachineShotExplosion_1", tr.position, tr.rotation);
