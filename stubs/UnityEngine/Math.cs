@@ -60,7 +60,5 @@ namespace UnityEngine {
 
         /// <summary>The upper bound is exclusive.</summary>
         public static int Range(int min, int max) => random.Next(min, max);
-
-        public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 }
