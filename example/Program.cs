@@ -16,9 +16,7 @@ static class Program {
         Register();
 
         Say("1. Launch Start");
-        Host.Launch("Start");
-        Host.Step();
-        StartSceneCanvasController menu = UnityEngine.Object.FindObjectOfType<StartSceneCanvasController>();
+        StartSceneCanvasController menu = Launch();
         DataManager dm = DataManager.instance;
         Say($"viewState {menu.viewState}, rate-us popup shown: {MNRateUsPopup.shown != null}");
 
@@ -69,7 +67,7 @@ static class Program {
         Host.Step();
         Say($"player tankType {game.Player.tankType}");
         Host.Run(12);
-        foreach (string pickup in new[] { "PlayerBladeBonus", "GameFreezeBonus", "BonusUpBonus", "BoomBonus", "BulletReturnerBonus", "FrogTankBonus", "ShootStopperBonus", "FuelMinusBonus" }) {
+        foreach (string pickup in PositivePickups.Concat(NegativePickups)) {
             if (Active(pickup)) {
                 Say($"pickup {pickup} shown at {Find(pickup).transform.position}");
             }
@@ -78,13 +76,13 @@ static class Program {
             Say($"{enemy.gameObject.name} at {enemy.transform.position}, velocity {enemy.GetComponent<Rigidbody2D>().velocity}, health {Get(enemy, "health")}");
         }
 
-        enemies[0].gameObject.SendMessage("OnTriggerEnter2D", Find("EndGround").GetComponent<Collider2D>());
+        Contact("Enemy1", Find("EndGround"));
         Host.Step();
         Say($"Enemy1 at a ledge turns: velocity {enemies[0].GetComponent<Rigidbody2D>().velocity}");
 
         Say("7. A player bullet hits Enemy1, then BonusFreeze");
         GameObject bullet = PlayerBullet();
-        enemies[0].gameObject.SendMessage("OnTriggerEnter2D", bullet.GetComponent<Collider2D>());
+        Contact("Enemy1", bullet);
         Say($"Enemy1 health {Get(enemies[0], "health")}, IsDestroy {enemies[0].GetComponent<Animator>().GetBool("IsDestroy")}, bullet active {bullet.activeSelf}");
         game.BonusFreeze();
         Host.Run(1);
@@ -105,17 +103,12 @@ static class Program {
         Say($"state {GlobalManager.Instance.state}, canvas shown {Active("GameCanvas")}, showRateUS {dm.showRateUS}, level 0 saved: {dm.allOpenedLevels[0]}");
 
         Say("9. Next launch");
-        Host.Launch("Start");
-        Host.Step();
-        menu = UnityEngine.Object.FindObjectOfType<StartSceneCanvasController>();
+        menu = Launch();
         dm = DataManager.instance;
         Say($"rate-us popup shown: {MNRateUsPopup.shown != null}");
         MNRateUsPopup.shown.PressDecline();
         Say($"declined: rateUsPressed {dm.rateUsPressed}");
-        Tap(menu.OpenHardness);
-        Host.Run(3);
-        Tap(() => menu.SetHardness(0));
-        Host.Run(3);
+        OpenLevels(menu);
         Say($"levels 0 to 2: {Sprite("Level0")}, {Sprite("Level1")}, {Sprite("Level2")}");
     }
 }

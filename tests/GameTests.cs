@@ -7,9 +7,6 @@ using static Scenes;
 
 public class GameTests : Session {
 
-    static readonly string[] positivePickups = { "PlayerBladeBonus", "GameFreezeBonus", "BonusUpBonus", "BoomBonus" };
-    static readonly string[] negativePickups = { "BulletReturnerBonus", "FrogTankBonus", "ShootStopperBonus", "FuelMinusBonus" };
-
     static Vector3[] Shown(string[] pickups) => pickups.Where(Active).Select(p => Find(p).transform.position).ToArray();
 
     static bool Destroyed(string enemy) => Of<Animator>(enemy).GetBool("IsDestroy");
@@ -69,16 +66,16 @@ public class GameTests : Session {
         Assert.Equal(3, Of<PlayerBehaviour>("Player").groundLevel);
 
         Host.Run(5);
-        Vector3 positive = Shown(positivePickups).Single();
+        Vector3 positive = Shown(PositivePickups).Single();
         Assert.Contains(positive.y, new[] { 5f, 13f });
         Assert.InRange(Mathf.Abs(positive.x), 3, 15);
         Host.Run(5);
-        Assert.Equal(new Vector3(3, 9), Shown(negativePickups).Single());
+        Assert.Equal(new Vector3(3, 9), Shown(NegativePickups).Single());
         Host.Run(15.5f);
-        Assert.Empty(Shown(positivePickups));
-        Assert.Single(Shown(negativePickups));
+        Assert.Empty(Shown(PositivePickups));
+        Assert.Single(Shown(NegativePickups));
         Host.Run(5);
-        Assert.Empty(Shown(negativePickups));
+        Assert.Empty(Shown(NegativePickups));
     }
 
     [Fact]
@@ -87,19 +84,19 @@ public class GameTests : Session {
         LevelController.instanse.positive_percent[0] = 0;
         LevelController.instanse.negative_percent[0] = 0;
         Host.Run(12);
-        Assert.Empty(Shown(positivePickups).Concat(Shown(negativePickups)));
+        Assert.Empty(Shown(PositivePickups).Concat(Shown(NegativePickups)));
 
         StartLevel(0);
         LevelController.instanse.positive_percent[0] = 100;
         LevelController.instanse.negative_percent[0] = 100;
         Host.Run(10.5f);
-        Assert.Equal(5, Shown(positivePickups).Single().y);
-        Assert.Empty(Shown(negativePickups));
+        Assert.Equal(5, Shown(PositivePickups).Single().y);
+        Assert.Empty(Shown(NegativePickups));
 
         Of<PlayerBehaviour>("Player").groundLevel = 15;
         Host.Run(20);
-        Assert.Empty(Shown(positivePickups));
-        Assert.Single(Shown(negativePickups));
+        Assert.Empty(Shown(PositivePickups));
+        Assert.Single(Shown(NegativePickups));
     }
 
     [Fact]

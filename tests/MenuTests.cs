@@ -44,7 +44,7 @@ public class MenuTests : Session {
         Launch();
         dm.allOpenedLevels = new[] { "1" }.Concat(Enumerable.Repeat("0", 29)).ToArray();
         Assert.Equal("LevelClosed", Sprite("Level1"));
-        OpenLevels();
+        OpenLevels(menu);
         Assert.Equal(new[] { "LevelPassed", "LevelOpen", "LevelClosed" }, new[] { Sprite("Level0"), Sprite("Level1"), Sprite("Level2") });
 
         Tap(() => menu.OpenLevelPressed(2));

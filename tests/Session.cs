@@ -21,17 +21,7 @@ public abstract class Session {
     protected static DataManager dm => DataManager.instance;
 
     protected void Launch() {
-        Host.Launch("Start");
-        Host.Step();
-        menu = Object.FindObjectOfType<StartSceneCanvasController>();
-    }
-
-    /// <summary>Opens the level list through the menu, as a player does.</summary>
-    protected void OpenLevels() {
-        Scenes.Tap(menu.OpenHardness);
-        Host.Run(3);
-        Scenes.Tap(() => menu.SetHardness(0));
-        Host.Run(3);
+        menu = Scenes.Launch();
     }
 
     /// <summary>Plays up to the level; the game scene is built and has not run a frame yet.</summary>
@@ -42,13 +32,11 @@ public abstract class Session {
             levels[level - 1] = "1";
             dm.allOpenedLevels = levels;
         }
-        OpenLevels();
+        Scenes.OpenLevels(menu);
         Scenes.Tap(() => menu.OpenLevelPressed(level));
         Assert.True(Host.RunUntil(() => Object.FindObjectOfType<GameBehaviour>() != null, 3));
         return Object.FindObjectOfType<GameBehaviour>();
     }
 
     protected static T Of<T>(string name) => Scenes.Find(name).GetComponent<T>();
-
-    protected static void Contact(string name, GameObject other) => Scenes.Find(name).SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
 }
